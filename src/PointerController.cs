@@ -24,6 +24,11 @@ public class PointerController : MonoBehaviour
 
     private Vector2 pointerDirection = Vector2.right;
 
+    private void Start()
+    {
+        Cursor.lockState = CursorLockMode.Locked;
+    }
+
     private void Update()
     {
         // Only move pointer when the cursor is locked
