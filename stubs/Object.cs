@@ -151,6 +151,7 @@ namespace UnityEngine
                 if (GetComponent(req.requiredType) == null) AddComponent(req.requiredType);
 
             var c = (Component)Activator.CreateInstance(type, true);
+            SceneCloner.InitSerialized(c);
             c.gameObject = this;
             components.Add(c);
             if (c is Behaviour b && activeInHierarchy) StandInHost.AwakeAndEnable(b);

@@ -13,6 +13,25 @@ namespace UnityEngine
         internal static bool IsSerialized(FieldInfo f) =>
             !f.IsStatic && !f.IsNotSerialized && (f.IsPublic || f.IsDefined(typeof(SerializeField), true));
 
+        /// <summary>As Unity's serializer leaves them: no serialized array, list or [Serializable] class is null.</summary>
+        internal static void InitSerialized(object target)
+        {
+            for (Type t = target.GetType(); t != null && t != typeof(Behaviour) && t != typeof(Component) && t != typeof(object); t = t.BaseType)
+                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    Type ft = f.FieldType;
+                    if (!IsSerialized(f) || f.GetValue(target) != null || typeof(Object).IsAssignableFrom(ft) || ft == typeof(string)) continue;
+                    if (ft.IsArray) f.SetValue(target, Array.CreateInstance(ft.GetElementType(), 0));
+                    else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(target, Activator.CreateInstance(ft));
+                    else if (ft.IsClass && ft.IsSerializable && !typeof(Delegate).IsAssignableFrom(ft))
+                    {
+                        object value = Activator.CreateInstance(ft, true);
+                        f.SetValue(target, value);
+                        InitSerialized(value);
+                    }
+                }
+        }
+
         internal static GameObject Clone(GameObject source, Transform parent, out Dictionary<Object, Object> map)
         {
             map = new Dictionary<Object, Object>();
