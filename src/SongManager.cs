@@ -399,6 +399,7 @@ public class SongManager : MonoBehaviour
             return;
 
         currentSongIndex = index;
+        if (tapeStopRoutine != null) StopCoroutine(tapeStopRoutine);
         // A new song always starts at normal speed, which clears half or double time.
         resumePitch = 1f;
 
@@ -492,9 +493,6 @@ public class SongManager : MonoBehaviour
     System.Collections.IEnumerator TapeStopRoutine()
     {
         float startPitch = songSource.pitch;
-        // Stores the pre-stop pitch so resume returns to half, double or normal time rather than
-        // the pitch of zero that the ramp leaves.
-        resumePitch = startPitch;
 
         float t = 0f;
 
