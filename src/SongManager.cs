@@ -426,6 +426,7 @@ public class SongManager : MonoBehaviour
         }
         else
         {
+            timeEngine?.StopDelayWithTail(TimeEngineDSP.DelayTailMode.Short);
             delayEnabled = false;
             delayIndicatorUI?.SetEnabledState(false);
         }

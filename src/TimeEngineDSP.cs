@@ -16,8 +16,6 @@ public class TimeEngineDSP : MonoBehaviour
     private const float LoopMaxSeconds = 8f;
     private const float DelayMaxSeconds = 4f;
     private const float ShortTailSeconds = 0.5f;
-    private const float FallbackBpm = 120f;
-    private static readonly float[] divisionBeats = { 0.25f, 0.5f, 1f, 2f, 4f, 0.125f };
 
     private const float ChorusBaseMs = 20f;
     private const float ChorusDepthMs = 5f;
@@ -83,9 +81,7 @@ public class TimeEngineDSP : MonoBehaviour
     public void StartDelay(float seconds, DelayDivision division)
     {
         EnsureSampleRate();
-        // The division (beats per enum value in divisionBeats) is only used if no time is given.
-        if (!(seconds > 0f))
-            seconds = divisionBeats[Mathf.Clamp((int)division, 0, divisionBeats.Length - 1)] * 60f / FallbackBpm;
+        // The time already follows the division at the song's BPM.
         delayFrames = Mathf.Clamp(FramesFor(seconds), 1, FramesFor(DelayMaxSeconds));
         delayInput = true;
         delayOn = true;
@@ -323,7 +319,6 @@ public class TimeEngineDSP : MonoBehaviour
     {
         if (sampleRate > 0) return;
         sampleRate = AudioSettings.outputSampleRate;
-        if (sampleRate <= 0) sampleRate = 48000;
     }
 
     int FramesFor(float seconds) { return Mathf.RoundToInt(seconds * sampleRate); }
