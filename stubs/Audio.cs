@@ -57,7 +57,6 @@ namespace UnityEngine
         bool playing, paused;
 
         public float pitch = 1f;
-        public float volume = 1f;
         public bool playOnAwake = true;
         public float spatialBlend;
 

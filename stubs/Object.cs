@@ -103,7 +103,6 @@ namespace UnityEngine
     {
         public Coroutine StartCoroutine(IEnumerator routine) => StandInHost.StartCoroutine(this, routine);
         public void StopCoroutine(Coroutine routine) => StandInHost.StopCoroutine(routine);
-        public void StopAllCoroutines() => StandInHost.StopCoroutines(c => c.owner == this);
     }
 
     public sealed class GameObject : Object
@@ -113,8 +112,6 @@ namespace UnityEngine
         internal bool keepOnLoad;
 
         public Transform transform { get; private set; }
-
-        public GameObject() : this("New Game Object") { }
 
         public GameObject(string name, params Type[] componentTypes)
         {

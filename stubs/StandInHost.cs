@@ -285,7 +285,7 @@ namespace UnityEngine
                 source.Render(buffer, channels);
                 foreach (Component c in source.gameObject.components.ToArray())
                     if (c is MonoBehaviour filter && filter.isActiveAndEnabled) Send(filter, "OnAudioFilterRead", buffer, channels);
-                for (int i = 0; i < mix.Length; i++) mix[i] += buffer[i] * source.volume;
+                for (int i = 0; i < mix.Length; i++) mix[i] += buffer[i];
             }
             audioOut.AddRange(mix);
             AudioSettings.renderedFrames += frames;
