@@ -13,23 +13,30 @@ namespace UnityEngine
         internal static bool IsSerialized(FieldInfo f) =>
             !f.IsStatic && !f.IsNotSerialized && (f.IsPublic || f.IsDefined(typeof(SerializeField), true));
 
+        /// <summary>The serialized fields of a component or [Serializable] class, its own and inherited.</summary>
+        internal static IEnumerable<FieldInfo> SerializedFields(Type type)
+        {
+            for (Type t = type; t != null && t != typeof(Behaviour) && t != typeof(Component) && t != typeof(object); t = t.BaseType)
+                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    if (IsSerialized(f)) yield return f;
+        }
+
         /// <summary>As Unity's serializer leaves them: no serialized array, list or [Serializable] class is null.</summary>
         internal static void InitSerialized(object target)
         {
-            for (Type t = target.GetType(); t != null && t != typeof(Behaviour) && t != typeof(Component) && t != typeof(object); t = t.BaseType)
-                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+            foreach (FieldInfo f in SerializedFields(target.GetType()))
+            {
+                Type ft = f.FieldType;
+                if (f.GetValue(target) != null || typeof(Object).IsAssignableFrom(ft) || ft == typeof(string)) continue;
+                if (ft.IsArray) f.SetValue(target, Array.CreateInstance(ft.GetElementType(), 0));
+                else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(target, Activator.CreateInstance(ft));
+                else if (ft.IsClass && ft.IsSerializable && !typeof(Delegate).IsAssignableFrom(ft))
                 {
-                    Type ft = f.FieldType;
-                    if (!IsSerialized(f) || f.GetValue(target) != null || typeof(Object).IsAssignableFrom(ft) || ft == typeof(string)) continue;
-                    if (ft.IsArray) f.SetValue(target, Array.CreateInstance(ft.GetElementType(), 0));
-                    else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(target, Activator.CreateInstance(ft));
-                    else if (ft.IsClass && ft.IsSerializable && !typeof(Delegate).IsAssignableFrom(ft))
-                    {
-                        object value = Activator.CreateInstance(ft, true);
-                        f.SetValue(target, value);
-                        InitSerialized(value);
-                    }
+                    object value = Activator.CreateInstance(ft, true);
+                    f.SetValue(target, value);
+                    InitSerialized(value);
                 }
+            }
         }
 
         internal static GameObject Clone(GameObject source, Transform parent, out Dictionary<Object, Object> map)
@@ -75,9 +82,7 @@ namespace UnityEngine
 
         static void CopyFields(object from, object to, Dictionary<Object, Object> map)
         {
-            for (Type t = from.GetType(); t != null && t != typeof(Behaviour) && t != typeof(Component) && t != typeof(object); t = t.BaseType)
-                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    if (IsSerialized(f)) f.SetValue(to, CloneValue(f.GetValue(from), map));
+            foreach (FieldInfo f in SerializedFields(from.GetType())) f.SetValue(to, CloneValue(f.GetValue(from), map));
         }
 
         static object CloneValue(object value, Dictionary<Object, Object> map)

@@ -26,10 +26,8 @@ namespace UnityEngine
         /// <summary>Sets a public or [SerializeField] field by name, as the scene loader does, before activation.</summary>
         public static T Set<T>(this T target, string field, object value) where T : Object
         {
-            FieldInfo f = null;
-            for (Type t = target.GetType(); f == null && t != null; t = t.BaseType)
-                f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-            if (f == null || !SceneCloner.IsSerialized(f))
+            FieldInfo f = SceneCloner.SerializedFields(target.GetType()).FirstOrDefault(x => x.Name == field);
+            if (f == null)
                 throw new ArgumentException(target.GetType().Name + " has no serialized field " + field);
             if (value is Array source && f.FieldType.IsArray && !f.FieldType.IsInstanceOfType(value))
             {
