@@ -38,8 +38,6 @@ namespace UnityEngine
             if (go) go.keepOnLoad = true;
         }
 
-        public static T Instantiate<T>(T original) where T : Object => Instantiate(original, null);
-
         public static T Instantiate<T>(T original, Transform parent) where T : Object
         {
             GameObject source = original as GameObject ?? (original as Component)?.gameObject;
@@ -139,11 +137,6 @@ namespace UnityEngine
 
         public Component AddComponent(Type type)
         {
-            if (typeof(Transform).IsAssignableFrom(type))
-            {
-                if (type == typeof(RectTransform) && !(transform is RectTransform)) ReplaceTransform(new RectTransform());
-                return transform;
-            }
             foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
                 if (GetComponent(req.requiredType) == null) AddComponent(req.requiredType);
 
@@ -153,20 +146,6 @@ namespace UnityEngine
             components.Add(c);
             if (c is Behaviour b && activeInHierarchy) StandInHost.AwakeAndEnable(b);
             return c;
-        }
-
-        void ReplaceTransform(Transform replacement)
-        {
-            Transform old = transform;
-            replacement.gameObject = this;
-            replacement.localPosition = old.localPosition;
-            replacement.localScale = old.localScale;
-            replacement.parentTransform = old.parentTransform;
-            replacement.children.AddRange(old.children);
-            foreach (Transform child in old.children) child.parentTransform = replacement;
-            if (old.parentTransform != null) old.parentTransform.children[old.parentTransform.children.IndexOf(old)] = replacement;
-            components[components.IndexOf(old)] = replacement;
-            transform = replacement;
         }
 
         internal Component GetComponent(Type type) => components.FirstOrDefault(c => type.IsInstanceOfType(c) && !c.destroyed);
