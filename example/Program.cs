@@ -1,6 +1,7 @@
 // Host for the game on the Unity stand-in: builds the scenes Unity would load, runs 1/60 s frames, feeds
-// scripted input, prints the log and writes what the song player sounds like to a WAV file.
-// Usage: dotnet run --project example -- [script|-] [out.wav]
+// the input commands it reads from standard input, prints the log and writes what the song player sounds
+// like to a WAV file.
+// Usage: dotnet run --project example -- out.wav < moves.txt
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -15,9 +16,9 @@ using UnityEngine.InputSystem.Controls;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using UnityEngine.Video;
+using TMPro;
 
-string scriptPath = args.Length > 0 ? args[0] : "example/session.txt";
-string wavPath = args.Length > 1 ? args[1] : "song.wav";
+string wavPath = args.Length > 0 ? args[0] : "song.wav";
 var audio = new List<float>();
 var buttons = new Dictionary<string, Button>();
 var indicators = new List<GameObject>();
@@ -28,17 +29,8 @@ var keyboard = InputSystem.AddDevice<Keyboard>();
 var mouse = InputSystem.AddDevice<Mouse>();
 var pad = InputSystem.AddDevice<Gamepad>();
 
-// For the songs the game ships: a 120 BPM click over a tone, 12 s each.
-AudioClip[] placeholders = Enumerable.Range(1, 3).Select(n =>
-{
-    var data = new float[48000 * 12];
-    for (int i = 0; i < data.Length; i++)
-        data[i] = 0.15f * Mathf.Sin(Mathf.PI * 220 * (n + 1) * i / 48000f)
-            + 0.35f * MathF.Exp(i % 24000 / -960f) * Mathf.Sin(Mathf.PI * 3000 * i / 48000f);
-    var clip = AudioClip.Create("Placeholder " + n, data.Length, 1, 48000, false);
-    clip.SetData(data, 0);
-    return clip;
-}).ToArray();
+// Blank stand-ins for the songs the game ships: two minutes of silence each, one for each of the 35 song buttons.
+AudioClip[] placeholders = Enumerable.Range(1, 35).Select(n => AudioClip.Create("Built-in Song " + n, 1000 * 120, 1, 1000, false)).ToArray();
 
 // Scenes are built inactive, fields set, then activated: Awake/OnEnable run parents first, in creation
 // order, which is also the Update order.
@@ -54,8 +46,7 @@ SceneManager.sceneLoaded += (scene, mode) =>
 SceneManager.LoadScene("Game");
 Frame();
 
-using TextReader script = scriptPath == "-" ? Console.In : File.OpenText(scriptPath);
-for (string raw; !StandInHost.QuitRequested && (raw = script.ReadLine()) != null;)
+for (string raw; !StandInHost.QuitRequested && (raw = Console.In.ReadLine()) != null;)
 {
     string line = raw.Split('#')[0].Trim();
     if (line == "") continue;
@@ -70,11 +61,11 @@ for (string raw; !StandInHost.QuitRequested && (raw = script.ReadLine()) != null
             case "mouse": mouse.delta.Set(new Vector2(Num(a[1]), Num(a[2]))); break;
             case "scroll": mouse.scroll.Set(new Vector2(0, Num(a[1]))); break;
             case "stick": (a[1] == "left" ? pad.leftStick : pad.rightStick).Set(new Vector2(Num(a[2]), Num(a[3]))); break;
+            case "trigger": (a[1] == "left" ? pad.leftTrigger : pad.rightTrigger).Set(Num(a[2])); break;
             // As the UI does on a click: only a shown, interactable button fires.
             case "click" when buttons.TryGetValue(line.Substring(5).Trim(), out var b) && b && b.isActiveAndEnabled && b.interactable:
                 b.onClick.Invoke();
                 break;
-            case "open" when a[1] == "songs": UnityEngine.Object.FindObjectOfType<SongMenuController>().OpenMenu(); break;
             case "frame": Frame(); break;
             case "wait":
                 for (int n = (int)MathF.Round(Num(a[1]) * 60); n > 0 && !StandInHost.QuitRequested; n--) Frame();
@@ -147,6 +138,11 @@ void MainMenu()
     string[] names = { "New Game", "Continue", "Load Game", "Quit" };
     for (int i = 0; i < 4; i++) MakeButton(root, names[i], -60 * i).onClick.AddListener(calls[i]);
     Add<MenuFocus>(root, "Menu Focus").firstSelectedButton = buttons["New Game"].gameObject;
+    // The playlist manager: a root of its own, which it keeps across scenes.
+    var music = Go("Music Playback Manager");
+    var playlist = music.AddComponent<MusicPlaybackManager>();
+    playlist.audioSource = music.AddComponent<AudioSource>();
+    playlist.builtInSongs = placeholders.ToList();
 }
 
 CharacterDefinition Character(string name, float speed)
@@ -174,10 +170,15 @@ void PlayScene()
 {
     var canvas = Go("Canvas");
     Add<EventSystem>(canvas, "EventSystem");
+    Add<FullControllerTest>(canvas, "Controller Test");
 
     // Player hub, a random character (it finds its targets) and the pointer circling it.
     var hub = Go("Player Hub", canvas);
-    hub.AddComponent<PlayerMovement>().blockers = new UIBlocker[0];
+    // The TV stand's front edge: the player walks no further up into it.
+    var stand = Go("TV Stand", canvas, 360, -50).AddComponent<UIBlocker>();
+    ((RectTransform)stand.transform).sizeDelta = new Vector2(240, 40);
+    stand.blockUp = true;
+    hub.AddComponent<PlayerMovement>().blockers = new[] { stand };
     var roster = hub.AddComponent<RandomCharacterOnStart>().roster = ScriptableObject.CreateInstance<CharacterRoster>();
     roster.characters = new[] { Character("Character A", 1f), Character("Character B", 1.2f) };
     var character = Go("Character", hub);
@@ -189,11 +190,13 @@ void PlayScene()
     pointer.player = (RectTransform)hub.transform;
     pointer.characterFacing = character.AddComponent<CharacterFacing>();
 
-    // TV: glows near the pointer; E there cycles its feeds.
+    // TV: its outline and prompt show near the pointer, a glow breathes; E there cycles its feeds.
     var tv = Go("TV", canvas, 360, 40);
     Add<Outline>(tv, "Outline");
+    Add<CanvasGroup>(tv, "Glow").gameObject.AddComponent<GlowBreathe>();
     var glow = tv.AddComponent<GlowOnHover>();
     glow.pointer = pointer.pointer;
+    glow.interactTMP = Add<TextMeshProUGUI>(tv, "Press E");
     var blue = Add<Image>(tv, "Blue Screen");
     var noSignal = Add<BlinkImage>(tv, "No Signal");
     var screen = blue.gameObject.AddComponent<TVScreenController_UI>().Set("blueScreenImage", blue)
@@ -203,14 +206,18 @@ void PlayScene()
             { locationName = n, baseLoop = new TVClipProfile { videoClip = new VideoClip(n + " loop", 40) } }).ToList());
     tv.AddComponent<RemoteTVInteract>().Set("glow", glow).Set("tvManager", tvManager);
 
-    // Pet: the roster activates the one it picks.
+    // Pets: the roster activates the one it picks.
     var pets = Go("Pets", canvas);
-    var dog = Go("Brown Dog", pets, 0, -200);
-    dog.AddComponent<DogNPCWander>();
-    var dogAnimator = dog.AddComponent<DogDirectionalAnimator>();
-    foreach (var f in typeof(DogDirectionalAnimator).GetFields().Where(f => f.FieldType == typeof(Sprite)))
-        f.SetValue(dogAnimator, Art("dog " + f.Name));
-    pets.AddComponent<PetRoster>().pets = new[] { new PetRoster.PetEntry { petObject = dog } };
+    PetRoster.PetEntry Pet(string name)
+    {
+        var dog = Go(name, pets, 0, -200);
+        dog.AddComponent<DogNPCWander>();
+        var dogAnimator = dog.AddComponent<DogDirectionalAnimator>();
+        foreach (var f in typeof(DogDirectionalAnimator).GetFields().Where(f => f.FieldType == typeof(Sprite)))
+            f.SetValue(dogAnimator, Art(name + " " + f.Name));
+        return new PetRoster.PetEntry { petObject = dog, petName = name };
+    }
+    pets.AddComponent<PetRoster>().pets = new[] { Pet("Brown Dog"), Pet("Grey Dog") };
 
     // HUD before the deck, so its indicators are awake when the SongManager hides them.
     var hud = Go("HUD", canvas);
@@ -225,7 +232,8 @@ void PlayScene()
     var songMenu = Go("Song Menu", canvas);
     songMenu.SetActive(false);
     var list = Go("Song List", songMenu);
-    var songButtons = Enumerable.Range(1, 3).Select(i => MakeButton(list, "Song " + i, 120 - 60 * i)).ToArray();
+    var songButtons = Enumerable.Range(1, 35).Select(i => MakeButton(list, "Song " + i, 480 - 30 * i)).ToArray();
+    foreach (Button b in songButtons) Add<TextMeshProUGUI>(b.gameObject, b.name + " Label");
     list.AddComponent<SongMenuSetup>();
     songMenu.AddComponent<SongMenuUI>().menu = songMenu;
     var navigator = songMenu.AddComponent<SongMenuNavigator>().Set("songButtons", songButtons);
@@ -233,6 +241,7 @@ void PlayScene()
     opener.player = hub;
     opener.pointer = pointer.gameObject;
     opener.songMenuUI = songMenu;
+    MakeButton(canvas, "Songs", 300).onClick.AddListener(opener.OpenMenu);
 
     // The deck: song source and its DSP on one child; the controllers share the mixer.
     var mixer = new AudioMixer();
