@@ -128,6 +128,9 @@ namespace UnityEngine.Audio
     {
         readonly Dictionary<string, float> parameters = new Dictionary<string, float>();
 
+        /// <summary>The exposed parameters set so far, for the host to read.</summary>
+        public IReadOnlyDictionary<string, float> Parameters => parameters;
+
         /// <summary>The snapshot last transitioned to, for the host to read.</summary>
         public AudioMixerSnapshot CurrentSnapshot { get; internal set; }
 

@@ -122,6 +122,9 @@ namespace UnityEngine
                 if (!typeof(Transform).IsAssignableFrom(t)) AddComponent(t);
         }
 
+        /// <summary>The first active GameObject of that name, or null.</summary>
+        public static GameObject Find(string name) => StandInHost.objects.FirstOrDefault(go => go.activeInHierarchy && go.name == name);
+
         public bool activeSelf => activeState;
         public bool activeInHierarchy => activeState && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
 
