@@ -12,57 +12,78 @@ public class TimeEngineDSP : MonoBehaviour
 
     private enum LoopState { Off, Recording, Playing }
 
-    private const float HistorySeconds = 1f;
-    private const float LoopMaxSeconds = 8f;
-    private const float DelayMaxSeconds = 4f;
-    private const float ShortTailSeconds = 0.5f;
+    // Buffer lengths: one second of history to freeze from, up to 8 s of loop and 4 s of delay.
+    private const float HISTORY_SECONDS = 1f;
+    private const float LOOP_MAX_SECONDS = 8f;
+    private const float DELAY_MAX_SECONDS = 4f;
 
-    private const float ChorusBaseMs = 20f;
-    private const float ChorusDepthMs = 5f;
-    private const float ChorusRateHz = 0.8f;
+    [Header("Delay Tail")]
+    [SerializeField] private float shortTailSeconds = 0.5f;
 
-    private const float FlangerBaseMs = 2.75f;
-    private const float FlangerDepthMs = 2.25f;
-    private const float FlangerRateHz = 0.25f;
-    private const float FlangerFeedback = 0.5f;
-    private const float FlangerMix = 0.5f;
+    [Header("RMX Chorus")]
+    [SerializeField] private float chorusBaseMs = 20f;
+    [SerializeField] private float chorusDepthMs = 5f;
+    [SerializeField] private float chorusRateHz = 0.8f;
 
-    // Samples snap to multiples of 1 / CrusherSteps, so -1..1 spans 16 steps.
-    private const int CrusherSteps = 8;
-    private const int CrusherHoldFrames = 6;
+    [Header("Flanger")]
+    [SerializeField] private float flangerBaseMs = 2.75f;
+    [SerializeField] private float flangerDepthMs = 2.25f;
+    [SerializeField] private float flangerRateHz = 0.25f;
+    [SerializeField] private float flangerFeedback = 0.5f;
+    [SerializeField] private float flangerMix = 0.5f;
 
-    private const double SaturationDrive = 3.0;
+    // Samples snap to multiples of 1 / crusherSteps, so -1..1 spans 16 steps.
+    [Header("Crusher")]
+    [SerializeField] private int crusherSteps = 8;
+    [SerializeField] private int crusherHoldFrames = 6;
+
+    [Header("Saturator")]
+    [SerializeField] private float saturationDrive = 3f;
 
     private int sampleRate;
     private int bufferChannels;
 
     // History is always recorded; a freeze copies its most recent part into freezeBuffer.
     private float[] history;
-    private int historyFrames, historyWrite;
+    private int historyFrames;
+    private int historyWrite;
     private float[] freezeBuffer;
-    private int freezeRequestFrames, freezeFrames, freezeRead;
+    private int freezeRequestFrames;
+    private int freezeFrames;
+    private int freezeRead;
     private bool frozen;
 
     private float[] loopBuffer;
-    private int loopRequestFrames, loopFrames, loopPos;
+    private int loopRequestFrames;
+    private int loopFrames;
+    private int loopPos;
     private LoopState loopState = LoopState.Off;
 
     private float[] delayLine;
-    private int delayLineFrames, delayWrite;
+    private int delayLineFrames;
+    private int delayWrite;
     private int delayFrames = 1;
-    private float delayFeedback = 0.45f, delayWet = 0.35f;
-    private bool delayOn, delayInput;
-    private int tailFrames = 1, tailFramesLeft;
+    private float delayFeedback = 0.45f;
+    private float delayWet = 0.35f;
+    private bool delayOn;
+    private bool delayInput;
+    private int tailFrames = 1;
+    private int tailFramesLeft;
 
     private float[] chorusLine;
-    private int chorusLineFrames, chorusWrite;
-    private float chorusPhase, chorusMix;
-    private bool chorusOn, chorusRunning;
+    private int chorusLineFrames;
+    private int chorusWrite;
+    private float chorusPhase;
+    private float chorusMix;
+    private bool chorusOn;
+    private bool chorusRunning;
 
     private float[] flangerLine;
-    private int flangerLineFrames, flangerWrite;
+    private int flangerLineFrames;
+    private int flangerWrite;
     private float flangerPhase;
-    private bool flangerOn, flangerRunning;
+    private bool flangerOn;
+    private bool flangerRunning;
 
     private float[] crusherHeld;
     private int crusherCount;
@@ -82,7 +103,7 @@ public class TimeEngineDSP : MonoBehaviour
     {
         EnsureSampleRate();
         // The time already follows the division at the song's BPM.
-        delayFrames = Mathf.Clamp(FramesFor(seconds), 1, FramesFor(DelayMaxSeconds));
+        delayFrames = Mathf.Clamp(FramesFor(seconds), 1, FramesFor(DELAY_MAX_SECONDS));
         delayInput = true;
         delayOn = true;
     }
@@ -91,7 +112,7 @@ public class TimeEngineDSP : MonoBehaviour
     {
         if (!delayOn || !delayInput) return;
         EnsureSampleRate();
-        tailFrames = Mathf.Max(1, FramesFor(ShortTailSeconds));
+        tailFrames = Mathf.Max(1, FramesFor(shortTailSeconds));
         tailFramesLeft = tailFrames;
         delayInput = false;
     }
@@ -99,7 +120,7 @@ public class TimeEngineDSP : MonoBehaviour
     public void StartFreeze(float seconds)
     {
         EnsureSampleRate();
-        freezeRequestFrames = Mathf.Clamp(FramesFor(seconds), 1, FramesFor(HistorySeconds));
+        freezeRequestFrames = Mathf.Clamp(FramesFor(seconds), 1, FramesFor(HISTORY_SECONDS));
     }
 
     public void StopFreeze() { freezeRequestFrames = 0; frozen = false; }
@@ -107,7 +128,7 @@ public class TimeEngineDSP : MonoBehaviour
     public void StartLoopRecording(float seconds)
     {
         EnsureSampleRate();
-        loopRequestFrames = Mathf.Clamp(FramesFor(seconds), 1, FramesFor(LoopMaxSeconds));
+        loopRequestFrames = Mathf.Clamp(FramesFor(seconds), 1, FramesFor(LOOP_MAX_SECONDS));
     }
 
     // Also cancels a recording in progress.
@@ -153,12 +174,12 @@ public class TimeEngineDSP : MonoBehaviour
 
         if (chorusOn)
             ProcessSweptDelay(data, frames, channels, chorusLine, chorusLineFrames, ref chorusWrite, ref chorusPhase,
-                ref chorusRunning, ChorusBaseMs, ChorusDepthMs, ChorusRateHz, 0f, chorusMix);
+                ref chorusRunning, chorusBaseMs, chorusDepthMs, chorusRateHz, 0f, chorusMix);
         else chorusRunning = false;
 
         if (flangerOn)
             ProcessSweptDelay(data, frames, channels, flangerLine, flangerLineFrames, ref flangerWrite, ref flangerPhase,
-                ref flangerRunning, FlangerBaseMs, FlangerDepthMs, FlangerRateHz, FlangerFeedback, FlangerMix);
+                ref flangerRunning, flangerBaseMs, flangerDepthMs, flangerRateHz, flangerFeedback, flangerMix);
         else flangerRunning = false;
 
         // While off the counter stays at 0, so the first frame after enabling is sampled.
@@ -298,21 +319,21 @@ public class TimeEngineDSP : MonoBehaviour
             for (int c = 0; c < channels; c++)
             {
                 int i = f * channels + c;
-                // Sample-and-hold every CrusherHoldFrames frames, quantized when taken.
+                // Sample-and-hold every crusherHoldFrames frames, quantized when taken.
                 if (crusherCount == 0)
-                    crusherHeld[c] = Mathf.FloorToInt(data[i] * CrusherSteps + 0.5f) / (float)CrusherSteps;
+                    crusherHeld[c] = Mathf.FloorToInt(data[i] * crusherSteps + 0.5f) / (float)crusherSteps;
                 data[i] = crusherHeld[c];
             }
-            if (++crusherCount >= CrusherHoldFrames) crusherCount = 0;
+            if (++crusherCount >= crusherHoldFrames) crusherCount = 0;
         }
     }
 
     void ProcessSaturation(float[] data, int count)
     {
         // tanh(drive * x) / tanh(drive): soft clipping that still maps 1 to 1.
-        double norm = 1.0 / System.Math.Tanh(SaturationDrive);
+        double norm = 1.0 / System.Math.Tanh(saturationDrive);
         for (int i = 0; i < count; i++)
-            data[i] = (float)(System.Math.Tanh(SaturationDrive * data[i]) * norm);
+            data[i] = (float)(System.Math.Tanh((double)saturationDrive * data[i]) * norm);
     }
 
     void EnsureSampleRate()
@@ -330,20 +351,20 @@ public class TimeEngineDSP : MonoBehaviour
         if (history != null && channels == bufferChannels) return;
         EnsureSampleRate();
         bufferChannels = channels;
-        historyFrames = FramesFor(HistorySeconds);
+        historyFrames = FramesFor(HISTORY_SECONDS);
         history = new float[historyFrames * channels];
         freezeBuffer = new float[historyFrames * channels];
         historyWrite = 0;
         frozen = false;
-        loopBuffer = new float[FramesFor(LoopMaxSeconds) * channels];
+        loopBuffer = new float[FramesFor(LOOP_MAX_SECONDS) * channels];
         loopState = LoopState.Off;
-        delayLineFrames = FramesFor(DelayMaxSeconds) + 1;
+        delayLineFrames = FramesFor(DELAY_MAX_SECONDS) + 1;
         delayLine = new float[delayLineFrames * channels];
         delayWrite = 0;
-        chorusLineFrames = Mathf.CeilToInt((ChorusBaseMs + ChorusDepthMs) * 0.001f * sampleRate) + 2;
+        chorusLineFrames = Mathf.CeilToInt((chorusBaseMs + chorusDepthMs) * 0.001f * sampleRate) + 2;
         chorusLine = new float[chorusLineFrames * channels];
         chorusRunning = false;
-        flangerLineFrames = Mathf.CeilToInt((FlangerBaseMs + FlangerDepthMs) * 0.001f * sampleRate) + 2;
+        flangerLineFrames = Mathf.CeilToInt((flangerBaseMs + flangerDepthMs) * 0.001f * sampleRate) + 2;
         flangerLine = new float[flangerLineFrames * channels];
         flangerRunning = false;
         crusherHeld = new float[channels];

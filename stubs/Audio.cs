@@ -28,7 +28,6 @@ namespace UnityEngine
         public int samples { get; private set; }
         public int channels { get; private set; }
         public int frequency { get; private set; }
-        public float length => frequency > 0 ? samples / (float)frequency : 0f;
 
         public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream) =>
             new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency, data = new float[lengthSamples * channels] };
@@ -37,13 +36,6 @@ namespace UnityEngine
         {
             int start = offsetSamples * channels;
             Array.Copy(source, 0, data, start, Math.Min(source.Length, data.Length - start));
-            return true;
-        }
-
-        public bool GetData(float[] destination, int offsetSamples)
-        {
-            int start = offsetSamples * channels;
-            Array.Copy(data, start, destination, 0, Math.Min(destination.Length, data.Length - start));
             return true;
         }
 
@@ -86,12 +78,6 @@ namespace UnityEngine
         }
 
         public void Pause() => paused = playing;
-
-        public void Stop()
-        {
-            playing = paused = false;
-            position = 0;
-        }
 
         void OnEnable()
         {

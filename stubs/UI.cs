@@ -43,18 +43,13 @@ namespace UnityEngine.UI
     public class RawImage : Graphic
     {
         [SerializeField] Texture textureField;
-        [SerializeField] Rect uvRectField = new Rect(0f, 0f, 1f, 1f);
+        [SerializeField] Rect uvRectField;
 
         public Texture texture { get => textureField; set => textureField = value; }
         public Rect uvRect { get => uvRectField; set => uvRectField = value; }
     }
 
-    public class Text : Graphic
-    {
-        [SerializeField] string textField = "";
-
-        public string text { get => textField; set => textField = value; }
-    }
+    public class Text : Graphic { }
 
     public class Outline : MonoBehaviour
     {

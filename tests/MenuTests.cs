@@ -15,23 +15,30 @@ public class MenuTests : SceneTest
     [Fact]
     public void MainMenuFocusesItsButtonAndItsButtonsLoadScenesOrQuit()
     {
-        var root = Root("Menu");
-        var es = root.AddComponent<EventSystem>();
-        var mc = root.AddComponent<MenuController>();
-        Button B(UnityEngine.Events.UnityAction a) { var b = Child("B", root).AddComponent<Button>(); b.onClick.AddListener(a); return b; }
-        Button n = B(mc.NewGame), l = B(mc.LoadGame), q = B(mc.QuitGame);
-        root.AddComponent<MenuFocus>().Set("firstSelectedButton", n.gameObject);
-        root.SetActive(true);
-        Frame();
+        // A click that loads a scene unloads the menu, so each click gets a menu of its own.
+        EventSystem es = null;
+        Button Menu(int pick)
+        {
+            var root = Root("Menu");
+            es = root.AddComponent<EventSystem>();
+            var mc = root.AddComponent<MenuController>();
+            UnityEngine.Events.UnityAction[] calls = { mc.NewGame, mc.LoadGame, mc.QuitGame };
+            Button[] b = calls.Select(a => { var x = Child("B", root).AddComponent<Button>(); x.onClick.AddListener(a); return x; }).ToArray();
+            root.AddComponent<MenuFocus>().Set("firstSelectedButton", b[0].gameObject);
+            root.SetActive(true);
+            Frame();
+            return b[pick];
+        }
+        Button n = Menu(0);
         Assert.Same(n.gameObject, es.currentSelectedGameObject);
         n.onClick.Invoke();
         Frame();
         Assert.Equal("ShyahTrailz", Scene);
-        l.onClick.Invoke();
+        Menu(1).onClick.Invoke();
         Frame();
         Assert.Equal("Load Save Menu", Scene);
         Assert.False(StandInHost.QuitRequested);
-        q.onClick.Invoke();
+        Menu(2).onClick.Invoke();
         Assert.True(StandInHost.QuitRequested);
     }
 

@@ -75,7 +75,8 @@ public class TransportTests : SceneTest
         Run(0.4f);
         deck.TogglePlayPause();
         Run(1.5f);
-        if (!src.isPlaying) deck.TogglePlayPause();
+        Assert.False(src.isPlaying);
+        deck.TogglePlayPause();
         Assert.Equal(1f, src.pitch);
         deck.TogglePlayPause();
         Run(0.3f);
