@@ -13,18 +13,23 @@ public class FreezerDSP : MonoBehaviour
     private bool frozen;
     private int bufferSize;
     private int channels;
+    private readonly object gate = new object();
 
     public void Arm(float seconds)
     {
         int sampleRate = AudioSettings.outputSampleRate;
         channels = (AudioSettings.speakerMode == AudioSpeakerMode.Mono) ? 1 : 2;
 
-        // Length counts interleaved samples. Example: 48000 Hz, 0.5 s, stereo gives 48000 floats.
-        bufferSize = Mathf.CeilToInt(sampleRate * seconds * channels);
-        buffer = new float[bufferSize];
-        writeHead = 0;
-        readHead = 0;
-        frozen = false;
+        // Length counts interleaved samples, whole frames so channels never shift across a wrap.
+        // Example: 48000 Hz, 0.5 s, stereo gives 48000 floats.
+        lock (gate)
+        {
+            bufferSize = Mathf.CeilToInt(sampleRate * seconds) * channels;
+            buffer = new float[bufferSize];
+            writeHead = 0;
+            readHead = 0;
+            frozen = false;
+        }
     }
 
     public void Freeze()
@@ -45,25 +50,29 @@ public class FreezerDSP : MonoBehaviour
     /// </summary>
     void OnAudioFilterRead(float[] data, int ch)
     {
-        // Record incoming audio into circular buffer when NOT frozen
-        if (!frozen && buffer != null)
+        // Arm takes the same lock, so the buffer and its size never change mid-block.
+        lock (gate)
         {
-            for (int i = 0; i < data.Length; i++)
+            // Record incoming audio into circular buffer when NOT frozen
+            if (!frozen && buffer != null)
             {
-                buffer[writeHead] = data[i];
-                writeHead++;
-                if (writeHead >= bufferSize) writeHead = 0;
+                for (int i = 0; i < data.Length; i++)
+                {
+                    buffer[writeHead] = data[i];
+                    writeHead++;
+                    if (writeHead >= bufferSize) writeHead = 0;
+                }
             }
-        }
 
-        // Replace output with looped buffer when frozen
-        if (frozen && buffer != null)
-        {
-            for (int i = 0; i < data.Length; i++)
+            // Replace output with looped buffer when frozen
+            if (frozen && buffer != null)
             {
-                data[i] = buffer[readHead];
-                readHead++;
-                if (readHead >= bufferSize) readHead = 0;
+                for (int i = 0; i < data.Length; i++)
+                {
+                    data[i] = buffer[readHead];
+                    readHead++;
+                    if (readHead >= bufferSize) readHead = 0;
+                }
             }
         }
     }

@@ -3,7 +3,7 @@ using UnityEngine.InputSystem;
 
 /// <summary>
 /// Turns mouse or right-stick direction into a slice index and notifies SongManager only when that
-/// index changes.
+/// index, or the action it maps to, changes.
 /// </summary>
 public class RadialWheelSelector : MonoBehaviour
 {
@@ -15,6 +15,7 @@ public class RadialWheelSelector : MonoBehaviour
     public float deadzone = 0.2f;
 
     private int currentIndex = -1;
+    private RadialWheelAction currentAction = RadialWheelAction.None;
     private Vector2 currentDirection = Vector2.up;
     private Vector2 mouseDirection = Vector2.up; // stored separately
 
@@ -60,7 +61,8 @@ public class RadialWheelSelector : MonoBehaviour
             // stick overrides any mouse input from the same frame.
             if (stick.magnitude > deadzone)
             {
-                currentDirection = new Vector2(-stick.x, stick.y).normalized;
+                // y is flipped as for the mouse, so both pick the same slice for one direction.
+                currentDirection = new Vector2(stick.x, -stick.y).normalized;
                 hasNewInput = true;
             }
         }
@@ -80,18 +82,19 @@ public class RadialWheelSelector : MonoBehaviour
             return;
 
         // The slice count comes from the active wheel's highlight array, so after a wheel switch
-        // an unchanged direction can land on a different slice.
+        // an unchanged direction can land on a different slice, or the same slice on another action.
         int newIndex = AngleToSlice(angle, highlights.Length);
 
-        if (newIndex != currentIndex)
+        if (newIndex != currentIndex || wheelController.GetActionForSlice(newIndex) != currentAction)
         {
             SetHighlight(newIndex, highlights);
             currentIndex = newIndex;
 
             RadialWheelAction action = wheelController.GetActionForSlice(currentIndex);
+            currentAction = action;
 
-            // Every slice change sends all four notifications, true only for the matching effect,
-            // so the previous effect slice is switched off.
+            // Every change of slice or action sends all four notifications, true only for the
+            // matching effect, so the previous effect slice is switched off.
             bool isFreezer = (action == RadialWheelAction.Freezer);
             SongManager.Instance.NotifyFreezerSliceSelected(isFreezer);
 

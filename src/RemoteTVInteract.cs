@@ -20,8 +20,7 @@ public class RemoteTVInteract : MonoBehaviour
             return;
         }
 
-        // Looking away returns before the reset below, so a partial hold timer carries over to the
-        // next look at the TV.
+        // Looking away returns before the release below is seen; the next press starts a new hold.
         if (glow == null || tvManager == null) return;
         if (!glow.IsHovering()) return; // only react when looking at TV
 
@@ -37,6 +36,14 @@ public class RemoteTVInteract : MonoBehaviour
         bool released =
             (keyboard != null && keyboard.eKey.wasReleasedThisFrame) ||
             (gamepad != null && gamepad.buttonWest.wasReleasedThisFrame);
+
+        // A new press drops a timer or flag left by a release made while looking away.
+        if ((keyboard != null && keyboard.eKey.wasPressedThisFrame) ||
+            (gamepad != null && gamepad.buttonWest.wasPressedThisFrame))
+        {
+            holdTimer = 0f;
+            powerOffTriggered = false;
+        }
 
         if (holding && !powerOffTriggered)
         {

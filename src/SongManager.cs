@@ -417,6 +417,8 @@ public class SongManager : MonoBehaviour
         //Delay
         if (delayShouldResumeAfterSongChange)
         {
+            // Kept for this song change only, so a later pick by button does not restart delay.
+            delayShouldResumeAfterSongChange = false;
             delayEnabled = true;
             // Same delay settings as ToggleDelay. timeEngine is not null-checked here, so delay
             // resuming after a song change requires it to be assigned.
@@ -478,10 +480,17 @@ public class SongManager : MonoBehaviour
         {
             songSource.pitch = resumePitch;
             songSource.Play();
-            // Adds the time spent paused so GetSongSeconds does not count it. pausedDspTime is set
-            // only when a tape stop completes, so this relies on the pause having come from
-            // TapeStopRoutine.
-            pausedDuration += AudioSettings.dspTime - pausedDspTime;
+            // After a tape stop, adds the time spent paused so GetSongSeconds does not count it. A
+            // song that ended by itself (transport still playing) starts again from its beginning.
+            if (transportPlaying)
+            {
+                songStartDspTime = AudioSettings.dspTime;
+                pausedDuration = 0;
+            }
+            else
+            {
+                pausedDuration += AudioSettings.dspTime - pausedDspTime;
+            }
             transportPlaying = true;
         }
     }
@@ -746,6 +755,9 @@ public class SongManager : MonoBehaviour
                     label.text = clip.name;
 
                 songButtons[index].interactable = true;
+                // A slot that had no built-in song got no listener from InitializeButtons.
+                songButtons[index].onClick.RemoveAllListeners();
+                songButtons[index].onClick.AddListener(() => PlaySong(index));
             }));
         }
     }

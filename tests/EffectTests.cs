@@ -88,5 +88,14 @@ public class EffectTests : SceneTest
         f.StopFreeze(); Run(0.1f);
         float[] post = StandInHost.TakeAudio();
         Assert.Equal(pre[^1] + 0.072f, post[0], 3);
+        // 0.10001 s is 4800.48 frames: the ring holds whole frames, so left stays left in the loop.
+        var lr = AudioClip.Create("lr", 48000, 2, 48000, false);
+        lr.SetData(Enumerable.Range(0, 96000).Select(i => i % 2 == 0 ? 0.5f : -0.5f).ToArray(), 0);
+        go.GetComponent<AudioSource>().clip = lr;
+        f.Arm(0.10001f); Run(0.25f);
+        StandInHost.TakeAudio();
+        f.Freeze(); Run(0.3f);
+        float[] held = StandInHost.TakeAudio();
+        for (int i = 0; i < held.Length; i++) Assert.Equal(i % 2 == 0 ? 0.5f : -0.5f, held[i]);
     }
 }

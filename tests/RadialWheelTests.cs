@@ -104,9 +104,10 @@ public class RadialWheelTests : SceneTest
         pad.rightStick.Set(new Vector2(0.1f, 0));
         Frame();
         Assert.Equal("000001", On(hl[0]));
-        pad.rightStick.Set(new Vector2(1, 0));
-        Aim(0);
-        Assert.Equal("000100", On(hl[0]));
+        // Down and right, as the mouse moves for Aim(53): slice 1, over the mouse's slice 3.
+        pad.rightStick.Set(new Vector2(0.6f, -0.8f));
+        Aim(180);
+        Assert.Equal("010000", On(hl[0]));
     }
 
     [Fact]
@@ -204,6 +205,10 @@ public class RadialWheelTests : SceneTest
         Open();
         Assert.Equal("0000", On(ind));
         Aim(120);
+        Assert.Equal("1000", On(ind));
+        Tap(kb.digit2Key);
+        Assert.Equal("0001", On(ind));
+        Tap(kb.digit1Key);
         Assert.Equal("1000", On(ind));
         Assert.Equal("001000", Shown(0));
         Aim(180);

@@ -184,5 +184,12 @@ public class TimeEngineTests : SceneTest
         int t = Render(.8f);
         // After the delay's half-second tail the new song plays dry from its start.
         AssertOutput(t + 24000, k => song(k - t));
+        // Delay carried into the next song and then turned off stays off for a song picked later.
+        deck.ToggleDelay();
+        deck.PlayNext();
+        deck.ToggleDelay();
+        deck.PlaySong(0);
+        t = Render(.8f);
+        AssertOutput(t + 24000, k => song(k - t));
     }
 }

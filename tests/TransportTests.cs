@@ -26,11 +26,17 @@ public class TransportTests : SceneTest
         var src = Src(Deck(new AudioMixer(), new[] { Sine("a"), Sine("b"), Sine("c") }, (d, r) => d.Set("songButtons", b = Four(r))));
         Assert.Equal(new[] { "a", "b", "c", "" }, b.Select(Label));
         Assert.Equal(new[] { true, true, true, false }, b.Select(x => x.interactable));
+        Run(0.5f);
         b[1].onClick.Invoke();
         Assert.True(src.isPlaying);
         var deck = SongManager.Instance;
         string Go(System.Action a) { a(); return src.clip.name; }
         Assert.Equal(new[] { "c", "a", "c", "b" }, new[] { Go(deck.PlayNext), Go(deck.PlayNext), Go(deck.PlayPrevious), Go(deck.PlayPrevious) });
+        Run(4.5f);
+        Assert.False(src.isPlaying);
+        deck.TogglePlayPause();
+        Run(0.5f);
+        Assert.InRange(deck.GetSongSeconds(), 0.49, 0.51);
     }
 
     [Fact]
@@ -95,7 +101,7 @@ public class TransportTests : SceneTest
         File.WriteAllBytes(Path.Combine(dir, "Bad.wav"), new byte[] { 1, 2, 3, 4, 5, 6, 7, 8, 9 });
         File.WriteAllText(Path.Combine(dir, "notes.txt"), "x");
         Button[] b = null;
-        var src = Src(Deck(new AudioMixer(), new[] { Sine("a"), Sine("b"), Sine("c") }, (d, r) => d.Set("songButtons", b = Four(r))));
+        var src = Src(Deck(new AudioMixer(), new[] { null, null, Sine("c") }, (d, r) => d.Set("songButtons", b = Four(r))));
         var log = new StringWriter();
         var o = System.Console.Out;
         System.Console.SetOut(log);
@@ -103,7 +109,7 @@ public class TransportTests : SceneTest
         System.Console.SetOut(o);
         Assert.Equal(2, log.ToString().Split("[Error]").Length);
         int g = Directory.GetFiles(dir).Where(p => p.EndsWith(".wav")).ToList().IndexOf(Path.Combine(dir, "Mine.wav"));
-        var want = new[] { "a", "b", "c", "" };
+        var want = new[] { "", "", "c", "" };
         want[g] = "Mine";
         Assert.Equal(want, b.Select(Label));
         b[g].onClick.Invoke();
