@@ -84,13 +84,12 @@ public class RadialWheelSelector : MonoBehaviour
         // The slice count comes from the active wheel's highlight array, so after a wheel switch
         // an unchanged direction can land on a different slice, or the same slice on another action.
         int newIndex = AngleToSlice(angle, highlights.Length);
+        RadialWheelAction action = wheelController.GetActionForSlice(newIndex);
 
-        if (newIndex != currentIndex || wheelController.GetActionForSlice(newIndex) != currentAction)
+        if (newIndex != currentIndex || action != currentAction)
         {
             SetHighlight(newIndex, highlights);
             currentIndex = newIndex;
-
-            RadialWheelAction action = wheelController.GetActionForSlice(currentIndex);
             currentAction = action;
 
             // Every change of slice or action sends all four notifications, true only for the

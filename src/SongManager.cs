@@ -374,16 +374,17 @@ public class SongManager : MonoBehaviour
                     labelText.text = defaultSongs[index].name;
 
                 songButtons[i].interactable = true;
-
-                // Clears earlier listeners so that calling this more than once does not make a
-                // click play the song twice.
-                songButtons[i].onClick.RemoveAllListeners();
-                songButtons[i].onClick.AddListener(() => PlaySong(index));
             }
             else
             {
                 songButtons[i].interactable = false;
             }
+
+            // Every slot gets its listener, so a file loaded later into an empty slot plays;
+            // PlaySong skips a slot that is still empty. Clears earlier listeners so that calling
+            // this more than once does not make a click play the song twice.
+            songButtons[i].onClick.RemoveAllListeners();
+            songButtons[i].onClick.AddListener(() => PlaySong(index));
         }
     }
 
@@ -755,9 +756,6 @@ public class SongManager : MonoBehaviour
                     label.text = clip.name;
 
                 songButtons[index].interactable = true;
-                // A slot that had no built-in song got no listener from InitializeButtons.
-                songButtons[index].onClick.RemoveAllListeners();
-                songButtons[index].onClick.AddListener(() => PlaySong(index));
             }));
         }
     }
